@@ -1,5 +1,7 @@
 namespace NORSALIO.DynamixelWizard
 {
+    using NORSALIO.ControlLibrary;
+
     partial class AboutFirmware
     {
         private System.ComponentModel.IContainer components = null;

@@ -1,0 +1,113 @@
+namespace NORSALIO.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Threading;
+    using System.Windows.Forms;
+    using NORSALIO.ControlModel;
+    using NORSALIO.DynamixelWizard;
+    using Xunit;
+
+    /// <summary>
+    /// Drives the program's windows: reads their private fields, clicks, pumps messages, and closes the
+    /// modal windows that a click opens, recording their texts.
+    /// </summary>
+    public static class Ui
+    {
+        public static T Get<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static void Wait(Func<bool> done, int seconds = 10)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Runs action; each modal window that opens meanwhile gets handle called on it, and is closed
+        /// unless handle closed it. Returns the texts of the windows and their controls.
+        /// </summary>
+        public static List<string> Modal(Action action, Action<Form> handle = null)
+        {
+            var texts = new List<string>();
+            var before = Application.OpenForms.Cast<Form>().ToList();
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().Except(before).Where(f => f.Modal).ToList())
+                {
+                    timer.Stop();
+                    texts.Add(form.Text);
+                    texts.AddRange(All(form).Select(c => c.Text));
+                    handle?.Invoke(form);
+                    if (form.Visible)
+                    {
+                        form.Close();
+                    }
+                    timer.Start();
+                }
+            };
+            timer.Start();
+            action();
+            timer.Dispose();
+            return texts;
+        }
+
+        public static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        public static MainForm Start()
+        {
+            var form = new MainForm();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+    }
+
+    /// <summary>
+    /// The servo bus stand-in on its own port name, stopped on Dispose.
+    /// </summary>
+    public sealed class Bus : IDisposable
+    {
+        public readonly string Port;
+        private readonly Process m_Process;
+
+        public Bus(string port, params string[] devices)
+        {
+            Port = port;
+            m_Process = Process.Start(new ProcessStartInfo("python3", $"{Root}/stubs/dxlbus.py --port {port} {string.Join(" ", devices)}")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            m_Process.StandardOutput.ReadLine();
+        }
+
+        public static string Root => Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+
+        public void Dispose()
+        {
+            SerialPortModel.Close();
+            if (!m_Process.HasExited)
+            {
+                m_Process.Kill();
+                m_Process.WaitForExit();
+            }
+            File.Delete(Port);
+        }
+    }
+}
