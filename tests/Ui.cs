@@ -23,12 +23,19 @@ namespace NORSALIO.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
         }
 
-        public static void Wait(Func<bool> done, int seconds = 10)
+        /// <summary>
+        /// Pumps messages until done, failing after the given seconds unless mustEnd is false.
+        /// </summary>
+        public static void Wait(Func<bool> done, int seconds = 10, bool mustEnd = true)
         {
             var watch = Stopwatch.StartNew();
             while (!done())
             {
-                Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out");
+                if (watch.Elapsed.TotalSeconds > seconds)
+                {
+                    Assert.False(mustEnd, "timed out");
+                    return;
+                }
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
@@ -50,6 +57,7 @@ namespace NORSALIO.Tests
                     timer.Stop();
                     texts.Add(form.Text);
                     texts.AddRange(All(form).Select(c => c.Text));
+                    texts.Add(form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string);
                     handle?.Invoke(form);
                     if (form.Visible)
                     {
@@ -69,8 +77,15 @@ namespace NORSALIO.Tests
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
 
+        /// <summary>
+        /// Shows a new main window; the port events of the windows of earlier tests are dropped first.
+        /// </summary>
         public static MainForm Start()
         {
+            foreach (var model in new[] { typeof(DynamixelModel), typeof(Dynamixel2Model) })
+            {
+                model.GetField("COMPortClosed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
             var form = new MainForm();
             form.Show();
             Application.DoEvents();
@@ -101,7 +116,6 @@ namespace NORSALIO.Tests
 
         public void Dispose()
         {
-            SerialPortModel.Close();
             if (!m_Process.HasExited)
             {
                 m_Process.Kill();

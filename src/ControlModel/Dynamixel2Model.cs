@@ -139,7 +139,7 @@ namespace NORSALIO.ControlModel
                         var status = ParseStatus(rest == null ? null : header.Concat(rest).ToArray(), out var from);
                         if (status != null && (from == id || id == BroadcastID))
                         {
-                            answers.Add(new[] { from }.Concat(status.Skip(1)).ToArray());
+                            answers.Add(new[] { from }.Concat(status).ToArray());
                         }
                         if (id != BroadcastID || rest == null)
                         {
