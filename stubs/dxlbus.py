@@ -100,11 +100,11 @@ class Bus:
     def step(self):
         """Handles what stands at the start of the buffer; False when more bytes are needed."""
         buf = self.buffer
-        if self.booting:
-            return self.boot(buf)
         if buf[0] == ord("#") and self.addressed and abs(self.port_baud() - BOOT_BAUD) <= 0.03 * BOOT_BAUD:
-            self.booting = self.addressed
+            self.booting = self.booting or self.addressed
             os.write(self.master, b"BOOT %d %d\n" % (self.booting.number, self.booting.memory[2]))
+        elif self.booting:
+            return self.boot(buf)
         elif buf[:2] == b"\xff\xff" and len(buf) >= 4 and buf[2] == 0xFD and buf[3] == 0:
             if len(buf) < 7 or len(buf) < 7 + buf[5] + (buf[6] << 8):
                 return False
