@@ -42,10 +42,7 @@ namespace NORSALIO.Tests
             using (var bus = new Bus("/dev/ttyUSB77", "AX-12A:1:9600:24", "XL-320:5:9600:32", "AX-12A:2:19200:18"))
             using (var form = Ui.Start())
             {
-                var tree = Ui.Get<DXLTreeView>(form, "m_DXLTreeView");
-                Ui.Get<ToolStripComboBox>(form, "TS_ComboBox_Ports").SelectedItem = bus.Port;
-                Ui.Get<ToolStripButton>(form, "TS_Button_Open").PerformClick();
-                Ui.Wait(() => tree.m_FoundNum == 3, 30);
+                var tree = Ui.Open(form, bus, 3, 30);
 
                 tree.SelectedNode = tree.Nodes["9600"].Nodes["Protocol1"].Nodes["1"];
                 var page = Ui.Get<DXLControlPage>(form, "m_DXLControlPage");

@@ -37,11 +37,8 @@ namespace NORSALIO.Tests
             using (var bus = new Bus("/dev/ttyUSB81", "AX-12A:1:9600:22", "XL-320:3:9600:30", "AX-12A:2:9600:24"))
             using (var form = Ui.Start())
             {
-                var tree = Ui.Get<DXLTreeView>(form, "m_DXLTreeView");
                 var update = Ui.Get<ToolStripButton>(form, "TS_Button_Update");
-                Ui.Get<ToolStripComboBox>(form, "TS_ComboBox_Ports").SelectedItem = bus.Port;
-                Ui.Get<ToolStripButton>(form, "TS_Button_Open").PerformClick();
-                Ui.Wait(() => tree.m_FoundNum == 3, 30);
+                var tree = Ui.Open(form, bus, 3, 30);
                 Assert.Equal(2, tree.m_UpdateList.Count);
 
                 var log = Run(update.PerformClick);

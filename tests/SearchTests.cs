@@ -14,10 +14,7 @@ namespace NORSALIO.Tests
             using (var bus = new Bus("/dev/ttyUSB74", "AX-12A:1:57600:18", "AX-12A:2:1000000:24", "XL-320:3:1000000:30"))
             using (var form = Ui.Start())
             {
-                var tree = Ui.Get<DXLTreeView>(form, "m_DXLTreeView");
-                Ui.Get<ToolStripComboBox>(form, "TS_ComboBox_Ports").SelectedItem = bus.Port;
-                Ui.Get<ToolStripButton>(form, "TS_Button_Open").PerformClick();
-                Ui.Wait(() => tree.m_FoundNum == 3, 60);
+                var tree = Ui.Open(form, bus, 3, 60);
 
                 Assert.Equal(new[] { "Baud-rate (57600)", "Baud-rate (1000000)" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 var devices = tree.Nodes.Cast<TreeNode>().SelectMany(b => b.Nodes.Cast<TreeNode>()).SelectMany(g => g.Nodes.Cast<TreeNode>()).ToList();

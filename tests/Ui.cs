@@ -8,6 +8,7 @@ namespace NORSALIO.Tests
     using System.Reflection;
     using System.Threading;
     using System.Windows.Forms;
+    using NORSALIO.ControlLibrary;
     using NORSALIO.ControlModel;
     using NORSALIO.DynamixelWizard;
     using Xunit;
@@ -90,6 +91,18 @@ namespace NORSALIO.Tests
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        /// <summary>
+        /// Opens the bus's port, which starts a search, and waits until it has found that many devices.
+        /// </summary>
+        public static DXLTreeView Open(MainForm form, Bus bus, int found, int seconds)
+        {
+            var tree = Get<DXLTreeView>(form, "m_DXLTreeView");
+            Get<ToolStripComboBox>(form, "TS_ComboBox_Ports").SelectedItem = bus.Port;
+            Get<ToolStripButton>(form, "TS_Button_Open").PerformClick();
+            Wait(() => tree.m_FoundNum == found, seconds);
+            return tree;
         }
     }
 

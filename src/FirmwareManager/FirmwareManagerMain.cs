@@ -141,26 +141,40 @@ namespace NORSALIO.FirmwareManager
                 {
                     Log(ex.Message);
                 }
-                BeginInvoke((Action)(() =>
+                Post(() =>
                 {
                     m_Start.Enabled = true;
                     m_OK.Enabled = true;
-                }));
+                });
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Runs action on the UI thread, unless the dialog has been closed meanwhile.
+        /// </summary>
+        private void Post(Action action)
+        {
+            try
+            {
+                BeginInvoke(action);
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         private void Log(string text)
         {
-            BeginInvoke((Action)(() => m_Log.AppendText(text + Environment.NewLine)));
+            Post(() => m_Log.AppendText(text + Environment.NewLine));
         }
 
         private void Step(int value, int maximum)
         {
-            BeginInvoke((Action)(() =>
+            Post(() =>
             {
                 m_Progress.Maximum = maximum;
                 m_Progress.Value = value;
-            }));
+            });
         }
 
         private void UpdateList()
