@@ -38,6 +38,10 @@ namespace NORSALIO.Tests
                 Assert.True(Ui.Get<ToolStripButton>(form, "TS_Button_Recovery").Enabled);
                 Assert.True(Ui.Get<ToolStripButton>(form, "TS_Button_Calibration").Enabled);
                 Assert.True(Ui.Get<ToolStripDropDownButton>(form, "TS_SplitButton_XL320FW").Enabled);
+                using (var again = Ui.Start())
+                {
+                    Assert.Equal(bus.Port, Ui.Get<ToolStripComboBox>(again, "TS_ComboBox_Ports").SelectedItem);
+                }
             }
         }
 

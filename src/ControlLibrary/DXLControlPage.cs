@@ -82,7 +82,7 @@ namespace NORSALIO.ControlLibrary
         /// <summary>
         /// Writes value to a RW row: to the selected device, or by broadcast to the selected group.
         /// </summary>
-        public void WriteValue(ListViewItem item, string text)
+        private void WriteValue(ListViewItem item, string text)
         {
             var row = (string[])item?.Tag;
             if (row == null || row[2] != "RW" || !int.TryParse(text, out var value))
