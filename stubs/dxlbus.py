@@ -147,25 +147,22 @@ class Bus:
                 os.write(self.master, answer)
 
     def boot(self, buf):
-        device = self.booting
-        if buf[0] == ord("C"):
-            os.write(self.master, b"OK\n")
-        elif buf[0] == ord("L"):
+        """The bootloader: L(oad) with length, image and sum, or C(alibrate); either ends it."""
+        device, size, command = self.booting, 1, buf[0]
+        if command == ord("L"):
             if len(buf) < 5 or len(buf) < 6 + struct.unpack("<I", buf[1:5])[0]:
                 return False
             image = bytes(buf[5:5 + struct.unpack("<I", buf[1:5])[0]])
+            size = 6 + len(image)
             good = sum(image) & 0xFF == buf[5 + len(image)] and struct.unpack("<H", image[:2])[0] == device.number
             if good:
                 device.memory[2] = image[2]
             os.write(self.master, b"OK\n" if good else b"NG\n")
-            del buf[:6 + len(image)]
+        elif command == ord("C"):
+            os.write(self.master, b"OK\n")
+        if command in b"LC":
             self.booting = None
-            return True
-        else:
-            del buf[:1]
-            return True
-        del buf[:1]
-        self.booting = None
+        del buf[:size]
         return True
 
 
