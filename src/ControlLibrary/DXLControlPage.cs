@@ -137,7 +137,7 @@ namespace NORSALIO.ControlLibrary
             lock (SerialPortModel.m_Lock)
             {
                 SerialPortModel.ChangeBaudNum(int.Parse(m_Node.Parent.Parent.Name));
-                memory = info[3] == 1 ? DynamixelModel.Read(info[0], 0, length) : Dynamixel2Model.Read(info[0], 0, length);
+                memory = DXLTreeView.Read(info, 0, length);
             }
             if (memory == null || memory.Length < length)
             {

@@ -46,6 +46,14 @@ namespace NORSALIO.ControlLibrary
             return new TreeNode($"[ID:{id:000}] {DBControlModel.GetModelName(model)}") { Name = id.ToString(), Tag = new[] { id, model, firmware, protocol } };
         }
 
+        /// <summary>
+        /// Reads a device's memory in its protocol; info is a device node's Tag.
+        /// </summary>
+        public static byte[] Read(int[] info, int address, int length)
+        {
+            return info[3] == 1 ? DynamixelModel.Read(info[0], address, length) : Dynamixel2Model.Read(info[0], address, length);
+        }
+
         public void RaiseUpdateTreeView(int baud, TreeNode item, UpdateState state)
         {
             UpdateTreeView?.Invoke(baud, item, state);
@@ -115,7 +123,7 @@ namespace NORSALIO.ControlLibrary
             lock (SerialPortModel.m_Lock)
             {
                 SerialPortModel.ChangeBaudNum(baud);
-                var version = info[3] == 1 ? DynamixelModel.Read(info[0], 2, 1) : Dynamixel2Model.Read(info[0], 2, 1);
+                var version = Read(info, 2, 1);
                 if (version != null && version.Length == 1)
                 {
                     info[2] = version[0];

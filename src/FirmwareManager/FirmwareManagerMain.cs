@@ -187,7 +187,7 @@ namespace NORSALIO.FirmwareManager
                 lock (SerialPortModel.m_Lock)
                 {
                     SerialPortModel.ChangeBaudNum(baud);
-                    var version = info[3] == 1 ? DynamixelModel.Read(info[0], 2, 1) : Dynamixel2Model.Read(info[0], 2, 1);
+                    var version = DXLTreeView.Read(info, 2, 1);
                     var model = DBControlModel.GetModelName(info[1]);
                     Log($"ID {info[0]} {model}: v{(version == null ? info[2] : version[0])}");
                     Bootload(model, false);
