@@ -63,8 +63,8 @@ namespace NORSALIO.DynamixelWizard
             try
             {
                 // The image key is the DynamixelName entry under the section named after the
-                // selected model. Any failure shows the first image instead.
-                PictureBox_Dynamixel.Image = imgList.ImageList_DXL.Images[ini.ReadValue(ListBox_Dynamixel.SelectedItem.ToString(), "DynamixelName", "0")];
+                // selected model. An unknown key or any failure shows the first image instead.
+                PictureBox_Dynamixel.Image = imgList.ImageList_DXL.Images[ini.ReadValue(ListBox_Dynamixel.SelectedItem.ToString(), "DynamixelName", "0")] ?? imgList.ImageList_DXL.Images[0];
             }
             catch
             {
