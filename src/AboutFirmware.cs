@@ -58,8 +58,6 @@ namespace NORSALIO.DynamixelWizard
         {
             cIni ini = new cIni(EnvControlModel.GetEnviromentPath("DynamixelFirmware.txt"));
 
-            string firmWareDate = ini.ReadValue("Information", "RecentUpdateDate", "2009-12-10");
-
             try
             {
                 // The image key is the DynamixelName entry under the section named after the
