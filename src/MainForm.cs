@@ -644,10 +644,10 @@ namespace NORSALIO.DynamixelWizard
             // When the product version changes, the whole environment file is deleted, including
             // the recent port, before the new version is written. The order matters: writing first
             // would lose the version too.
-            if (oldVersion.Equals(Application.ProductVersion.ToString()) != true)
+            if (oldVersion.Equals(Application.ProductVersion) != true)
             {
                 File.Delete(EnvControlModel.GetWizardEnvFile());
-                ini.WriteValue("WizardInformation", "CurrentVersion", Application.ProductVersion.ToString());
+                ini.WriteValue("WizardInformation", "CurrentVersion", Application.ProductVersion);
             }
 
             // "NONE" is only a default for a missing key. It is never added to the port list.
